@@ -1170,12 +1170,13 @@ namespace Flavie {
         }
         if (form1.playListNow >= 0 && form1.playListNow < listBox1.Items.Count)
           listBox1.SetSelected(form1.playListNow, listBox1.GetSelected(form1.playListNow));
-        // Reassigning an item's current selection state leaves the selection as it is but makes
-        // the box redraw the row, which moves the playing highlight from the old item to the new
-        // one.
+        // Reassigning an item's current selection state leaves the selection as it is; Windows
+        // then redraws the row, Mono does not, so the box is invalidated below to move the playing
+        // highlight from the old item to the new one.
         listBox1.SetSelected(index, listBox1.GetSelected(index));
         form1.playListNow = index;
         form1.playListNoNow = ((fileItem)listBox1.Items[index]).no;
+        listBox1.Invalidate();
         form1.flvSet(((fileItem)listBox1.Items[index]).filePath);
       }
     }
@@ -1503,6 +1504,14 @@ namespace Flavie {
     /// キー押下時の処理
     /// </summary>
     private void keyDown(object sender, KeyEventArgs e) {
+      // Mono はコンテキストメニューのショートカットキーを処理しないため、ここで実行
+      foreach (ToolStripItem item in contextMenuStrip1.Items) {
+        ToolStripMenuItem menuItem = item as ToolStripMenuItem;
+        if (menuItem != null && menuItem.Enabled && menuItem.ShortcutKeys == e.KeyData) {
+          menuItem.PerformClick();
+          return;
+        }
+      }
       if (e.KeyCode == Keys.Return) {
         playSelectItem();
       }
