@@ -324,4 +324,20 @@ public class PlayerTests : IDisposable {
     Assert.Equal(bounds, list.Bounds);
     Assert.Equal(Color.FromArgb(168, 51, 51), rowColor(1));
   }
+
+  [Fact]
+  public void copyDataMessageAddsAndPlaysTheFile() {
+    start(file("a.flv"));
+    string path = file("b.flv");
+    IntPtr text = Marshal.StringToHGlobalUni(path);
+    COPYDATASTRUCT cds = new COPYDATASTRUCT { cbData = (path.Length + 1) * 2, lpData = text };
+    IntPtr lParam = Marshal.AllocHGlobal(Marshal.SizeOf(cds));
+    Marshal.StructureToPtr(cds, lParam, false);
+    object message = Message.Create(list.Handle, 0x004A, IntPtr.Zero, lParam);
+    typeof(Form).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new[] { message });
+    Marshal.FreeHGlobal(lParam);
+    Marshal.FreeHGlobal(text);
+    Assert.Equal(new[] { "a.flv", "b.flv" }, titles());
+    Assert.Equal("b.flv", form1.Text);
+  }
 }
