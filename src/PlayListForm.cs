@@ -1364,7 +1364,13 @@ namespace Flavie {
           listBox1.EndUpdate();
 
           // ドラッグ開始
-          listBox1.DoDragDrop(dragCollectionObject[0], DragDropEffects.Move);
+          // （Mono はドロップを DoDragDrop から戻った後に届けることがあるため、届くまで最大1秒待つ）
+          if (listBox1.DoDragDrop(dragCollectionObject[0], DragDropEffects.Move) == DragDropEffects.Move) {
+            for (int i = 0; i < 100 && !listBox1.Items.Contains(dragCollectionObject[0]); i++) {
+              Application.DoEvents();
+              System.Threading.Thread.Sleep(10);
+            }
+          }
 
           // 再生リストから再生中のファイルを検索
           playItemCheck();
