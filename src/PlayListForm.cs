@@ -728,8 +728,7 @@ namespace Flavie {
               case XmlNodeType.Element:
                 itemName = reader.Name.ToString();
 
-                // Element names are matched case-insensitively, but the title text check below
-                // compares itemName case-sensitively, so only a lowercase "title" is read.
+                // Element and attribute names (title, href) are matched case-insensitively.
                 if (string.Compare(itemName, "entry", true) == 0) {
                   title = string.Empty;
                   itemFilePath = string.Empty;
@@ -737,14 +736,14 @@ namespace Flavie {
                 }
                 else if (itemFlag && string.Compare(itemName, "ref", true) == 0) {
                   if (reader.HasAttributes) {
-                    string href = reader.GetAttribute("href");
+                    string href = getAttribute(reader, "href");
                     if (href != null)
                       itemFilePath = href;
                   }
                 }
                 else if (!itemFlag && string.Compare(itemName, "entryref", true) == 0) {
                   if (reader.HasAttributes) {
-                    string href = reader.GetAttribute("href");
+                    string href = getAttribute(reader, "href");
                     if (href != null)
                       addPlayList(href, false);
                   }
@@ -770,7 +769,7 @@ namespace Flavie {
               case XmlNodeType.Text:
                 // 要素値
                 string val = reader.Value.ToString().Trim();
-                switch (itemName) {
+                switch (itemName.ToLower()) {
                   case "title":
                     if (itemFlag)
                       title = val;
@@ -804,10 +803,23 @@ namespace Flavie {
       form1.playListDirectory = Path.GetDirectoryName(filePath);
 
       // タイトル未設定ならファイル名をタイトルに
-      if (form1.playListTitle == string.Empty)
+      if (listTitle == string.Empty)
         listTitle = Path.GetFileName(filePath);
 
       return listTitle;
+    }
+
+    /// <summary>
+    /// 大文字小文字を区別せずに属性値を取得
+    /// </summary>
+    private static string getAttribute(XmlReader reader, string name) {
+      string value = null;
+      while (reader.MoveToNextAttribute()) {
+        if (string.Compare(reader.Name, name, true) == 0)
+          value = reader.Value;
+      }
+      reader.MoveToElement();
+      return value;
     }
 
     /// <summary>

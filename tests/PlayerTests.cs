@@ -340,4 +340,24 @@ public class PlayerTests : IDisposable {
     Assert.Equal(new[] { "a.flv", "b.flv" }, titles());
     Assert.Equal("b.flv", form1.Text);
   }
+
+  [Fact]
+  public void openedListTakesItsOwnTitle() {
+    start();
+    list.openPlayList(file("l.asx", "<asx><title>My list</title><entry><ref href=\"" + file("a.flv") + "\"/></entry></asx>"));
+    pump();
+    Assert.Equal(" My list - プレイリスト (1)", list.Text);
+    list.openPlayList(file("l.m3u", "a.flv"));
+    pump();
+    Assert.Equal(" l.m3u - プレイリスト (1)", list.Text);
+  }
+
+  [Fact]
+  public void upperCaseAsxOpens() {
+    start();
+    list.openPlayList(file("l.asx", "<ASX version=\"3.0\"><TITLE>Upper</TITLE><ENTRY><TITLE>First</TITLE><REF HREF=\"" + file("a.flv") + "\"/></ENTRY></ASX>"));
+    pump();
+    Assert.Equal(new[] { "First" }, titles());
+    Assert.Equal(" Upper - プレイリスト (1)", list.Text);
+  }
 }
