@@ -607,6 +607,7 @@ namespace Flavie {
     private void ToolStripMenuItemNew_Click(object sender, EventArgs e) {
       newPlayList();
       form1.playListFilePath = form1.playListTitle = string.Empty;
+      listStateSet();
     }
 
     /// <summary>
@@ -658,6 +659,7 @@ namespace Flavie {
       newPlayList();
       form1.playListTitle = addPlayList(form1.playListFilePath = filePath, true);
       listBox1.EndUpdate();
+      if (listBox1.Items.Count == 0) listStateSet();
     }
 
     /// <summary>
@@ -1158,6 +1160,7 @@ namespace Flavie {
         }
         else {
           listBox1.Focus();
+          listStateSet();
         }
         listBox1.EndUpdate();
 
@@ -1484,26 +1487,31 @@ namespace Flavie {
       }
 
       // 全項目描画後
-      if (e.Index < 0 || e.Index == 0) {
+      if (e.Index < 0 || e.Index == 0) listStateSet();
+    }
 
-        // 再生リストへ格納
-        form1.playList.Clear();
+    /// <summary>
+    /// 全項目描画後、またはリストが空になった後の状態設定
+    /// （Mono の ListBox は空のとき DrawItem を発生させないため、空にした処理からも呼ぶ）
+    /// </summary>
+    private void listStateSet() {
+      // 再生リストへ格納
+      form1.playList.Clear();
 
-        foreach (fileItem fItem in listBox1.Items) {
-          form1.playList.Add(new playListItem(fItem.title, fItem.filePath));
-        }
-
-        // タイトルの設定
-        titleSet();
-
-        ToolStripMenuItemSort.Enabled =
-        form1.ToolStripMenuItemIgnore.Enabled = form1.playList.Count > 0;
-        form1.ToolStripMenuItemPreviousFile.Enabled = form1.ToolStripMenuItemNextFile.Enabled =
-          form1.playList.Count > 1 || form1.ToolStripMenuItemNowFolderFiles.DropDownItems.Count > 3;
-
-        // 最後に項目がクリアされたならNo初期化
-        if (!(listBox1.Items.Count > 0)) itemNo = 0;
+      foreach (fileItem fItem in listBox1.Items) {
+        form1.playList.Add(new playListItem(fItem.title, fItem.filePath));
       }
+
+      // タイトルの設定
+      titleSet();
+
+      ToolStripMenuItemSort.Enabled =
+      form1.ToolStripMenuItemIgnore.Enabled = form1.playList.Count > 0;
+      form1.ToolStripMenuItemPreviousFile.Enabled = form1.ToolStripMenuItemNextFile.Enabled =
+        form1.playList.Count > 1 || form1.ToolStripMenuItemNowFolderFiles.DropDownItems.Count > 3;
+
+      // 最後に項目がクリアされたならNo初期化
+      if (!(listBox1.Items.Count > 0)) itemNo = 0;
     }
 
     /// <summary>
@@ -1541,6 +1549,7 @@ namespace Flavie {
           if (ToolStripMenuItemNew.Enabled) {
             newPlayList();
             form1.playListFilePath = form1.playListTitle = string.Empty;
+            listStateSet();
           }
         }
         else if (e.KeyCode == Keys.S) {

@@ -195,6 +195,7 @@ public class PlayerTests : IDisposable {
     key(Keys.Delete);
     key(Keys.Delete);
     Assert.Empty(titles());
+    Assert.Equal(" 名称未設定 - プレイリスト (0)", list.Text);
   }
 
   [Fact]
@@ -233,6 +234,19 @@ public class PlayerTests : IDisposable {
     Assert.Equal("c.flv", form1.Text);
     menu(items, "次のファイル").PerformClick();
     Assert.Equal("a.flv", form1.Text);
+  }
+
+  [Fact]
+  public void newEmptiesTheListForGood() {
+    start(file("a.flv"), file("b.flv"), file("c.flv"));
+    list.openPlayList(file("l.m3u", "a.flv"));
+    click("新規作成");
+    Assert.Equal(" 名称未設定 - プレイリスト (0)", list.Text);
+    click("閉じる");
+    menu(form1.ContextMenuStrip.Items, "プレイリスト").PerformClick();
+    pump();
+    Assert.Empty(titles());
+    Assert.Equal(" 名称未設定 - プレイリスト (0)", list.Text);
   }
 
   [Fact]
