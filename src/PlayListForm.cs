@@ -686,7 +686,8 @@ namespace Flavie {
         // a round trip.
         string[] contents = File.ReadAllLines(filePath, Encoding.GetEncoding("shift_jis"));
         foreach (string content in contents) {
-          if (content == "") {
+          // 拡張M3Uの「#」で始まる行は項目ではない
+          if (content == "" || content.StartsWith("#")) {
             continue;
           }
           // Each line is resolved against the playlist file's own URI, so relative entries are

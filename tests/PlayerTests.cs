@@ -255,7 +255,7 @@ public class PlayerTests : IDisposable {
     string absolute = file("sub/絶対.flv");
     file("相対.flv");
     file("n.asx", "<asx><title>x</title><entry><title>入れ子</title><ref href=\"" + file("n.flv") + "\"/></entry></asx>");
-    string m3u = file("一覧.m3u", "相対.flv\r\n\r\n" + absolute + "\r\nn.asx\r\nない.flv\r\n");
+    string m3u = file("一覧.m3u", "#EXTM3U\r\n#EXTINF:1,相対\r\n相対.flv\r\n\r\n" + absolute + "\r\nn.asx\r\nない.flv\r\n");
     list.openPlayList(m3u);
     pump();
     Assert.Equal(new[] { "相対.flv", "絶対.flv", "入れ子" }, titles());
