@@ -891,41 +891,44 @@ namespace Flavie {
       try {
         // m3u
         if (form1.playListFilter <= 2) {
-          StreamWriter writer = new StreamWriter(filePath, false, Encoding.GetEncoding("shift_jis"));
-
-          if (form1.playListFilter == 1) {
-            // 相対パス
-            Uri baseUri = new Uri(directoryName + Path.DirectorySeparatorChar);
-            foreach (fileItem fItem in listBox1.Items) {
-              writer.WriteLine(HttpUtility.UrlDecode(baseUri.MakeRelativeUri(new Uri(fItem.filePath)).ToString()).Replace('/', '\\'));
+          using (StreamWriter writer = new StreamWriter(filePath, false, Encoding.GetEncoding("shift_jis"))) {
+            if (form1.playListFilter == 1) {
+              // 相対パス
+              Uri baseUri = new Uri(directoryName + Path.DirectorySeparatorChar);
+              foreach (fileItem fItem in listBox1.Items) {
+                // 相対にできないファイルは絶対パスで。「+」は空白にしない
+                Uri relativeUri = baseUri.MakeRelativeUri(new Uri(fItem.filePath));
+                writer.WriteLine(relativeUri.IsAbsoluteUri ? fItem.filePath : Uri.UnescapeDataString(relativeUri.ToString()).Replace('/', '\\'));
+              }
             }
-          }
-          else {
-            // 絶対パス
-            foreach (fileItem fItem in listBox1.Items) {
-              writer.WriteLine(fItem.filePath);
+            else {
+              // 絶対パス
+              foreach (fileItem fItem in listBox1.Items) {
+                writer.WriteLine(fItem.filePath);
+              }
             }
+            writer.Close();
           }
-          writer.Close();
         }
         // asx
         else {
 
-          XmlTextWriter writer = new XmlTextWriter(filePath, System.Text.Encoding.UTF8);
-          writer.Formatting = Formatting.Indented;
-          writer.WriteStartElement("asx");
-          writer.WriteAttributeString("version", "3.0");
-          writer.WriteElementString("title", form1.playListTitle);
-          foreach (fileItem fItem in listBox1.Items) {
-            writer.WriteStartElement("entry");
-            writer.WriteElementString("title", fItem.title);
-            writer.WriteStartElement("ref");
-            writer.WriteAttributeString("href", fItem.filePath);
-            writer.WriteEndElement();
-            writer.WriteEndElement();
+          using (XmlTextWriter writer = new XmlTextWriter(filePath, System.Text.Encoding.UTF8)) {
+            writer.Formatting = Formatting.Indented;
+            writer.WriteStartElement("asx");
+            writer.WriteAttributeString("version", "3.0");
+            writer.WriteElementString("title", form1.playListTitle);
+            foreach (fileItem fItem in listBox1.Items) {
+              writer.WriteStartElement("entry");
+              writer.WriteElementString("title", fItem.title);
+              writer.WriteStartElement("ref");
+              writer.WriteAttributeString("href", fItem.filePath);
+              writer.WriteEndElement();
+              writer.WriteEndElement();
+            }
+            writer.Flush();
+            writer.Close();
           }
-          writer.Flush();
-          writer.Close();
         }
       }
       catch (Exception e) {

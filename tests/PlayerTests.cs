@@ -267,7 +267,7 @@ public class PlayerTests : IDisposable {
 
   [Fact]
   public void saveWritesEachFormatThatOpensBack() {
-    start(file("a.flv"), file("sub/b b.flv"));
+    start(file("a.flv"), file("sub/b b.flv"), file("c+d.flv"));
     for (int filter = 1; filter <= 3; filter++) {
       string path = Path.Combine(dir, "saved" + filter + (filter < 3 ? ".m3u" : ".asx"));
       form1.playListFilePath = path;
@@ -276,7 +276,7 @@ public class PlayerTests : IDisposable {
       Assert.Equal(filter == 1, File.ReadAllText(path).Contains("sub\\b b.flv"));
       list.openPlayList(path);
       pump();
-      Assert.Equal(new[] { Path.Combine(dir, "a.flv"), Path.Combine(dir, "sub/b b.flv") },
+      Assert.Equal(new[] { Path.Combine(dir, "a.flv"), Path.Combine(dir, "sub/b b.flv"), Path.Combine(dir, "c+d.flv") },
         list.listBox1.Items.Cast<fileItem>().Select(item => item.filePath));
       Assert.Equal(filter, form1.playListFilter);
     }
