@@ -1391,6 +1391,13 @@ namespace Flavie {
             }
           }
 
+          // ドロップされずに終わった（取り消し、リスト外）なら元の位置へ戻す
+          if (!listBox1.Items.Contains(dragCollectionObject[0])) {
+            for (int i = 0; i < dragCollectionObject.Count; i++)
+              listBox1.Items.Insert((int)dragCollection[i], dragCollectionObject[i]);
+            dragCollection[0] = (int)dragCollection[0] + 1;
+          }
+
           // 再生リストから再生中のファイルを検索
           playItemCheck();
 
@@ -1402,8 +1409,8 @@ namespace Flavie {
           listBox1.ClearSelected();
           if (listBox1.Items.Count > 0) {
             // dragCollection[0] was set by listBox1_DragDrop to the drop index + 1, so subtracting
-            // 1 selects the first dropped item. If the drop was cancelled, it still holds the
-            // original first index, and the clamp keeps it within the shrunken list.
+            // 1 selects the first dropped item. A drag that was not dropped put the items back and
+            // raised it by 1 likewise, so the first of them is selected again.
             listBox1.SetSelected(Math.Min(listBox1.Items.Count - 1, Math.Max(0, (int)dragCollection[0] - 1)), true);
           }
           listBox1.EndUpdate();
