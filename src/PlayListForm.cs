@@ -747,8 +747,9 @@ namespace Flavie {
                 else if (!itemFlag && string.Compare(itemName, "entryref", true) == 0) {
                   if (reader.HasAttributes) {
                     string href = getAttribute(reader, "href");
+                    // 相対パスはリストのフォルダから
                     if (href != null)
-                      addPlayList(href, false);
+                      addPlayList(Path.Combine(Path.GetDirectoryName(filePath), href), false);
                   }
                 }
                 break;
