@@ -1480,20 +1480,23 @@ namespace Flavie {
         if ((e.State & DrawItemState.Selected) != DrawItemState.Selected) {
           // 再生中のファイルならハイライト
           if (((fileItem)listBox1.Items[e.Index]).no == form1.playListNoNow) {
-            e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(168, 51, 51)), e.Bounds);
+            using (SolidBrush brush = new SolidBrush(Color.FromArgb(168, 51, 51)))
+              e.Graphics.FillRectangle(brush, e.Bounds);
           }
           // 再生中以外
           else {
             if (e.Index % 2 == 0) {
               // ストライプスクリーン
-              e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(51, 51, 51)), e.Bounds);
+              using (SolidBrush brush = new SolidBrush(Color.FromArgb(51, 51, 51)))
+                e.Graphics.FillRectangle(brush, e.Bounds);
             }
           }
         }
         string itemStr = ((ListBox)sender).Items[e.Index].ToString();
         Rectangle rectangle = new Rectangle(e.Bounds.X + 3, e.Bounds.Y + 2, e.Bounds.Width, e.Bounds.Height);
-        e.Graphics.DrawString(itemStr, e.Font, new SolidBrush(e.ForeColor), rectangle,
-          new StringFormat(StringFormatFlags.NoWrap));
+        using (SolidBrush brush = new SolidBrush(e.ForeColor))
+        using (StringFormat format = new StringFormat(StringFormatFlags.NoWrap))
+          e.Graphics.DrawString(itemStr, e.Font, brush, rectangle, format);
 
         e.DrawFocusRectangle();
       }
