@@ -7,7 +7,6 @@ namespace Flavie {
   using System.Xml;
   using System.Collections;
   using System.Runtime.InteropServices;
-  using System.Web;
 
   /// <summary>
   /// フォームクラス
