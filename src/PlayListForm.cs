@@ -679,7 +679,7 @@ namespace Flavie {
 
       // m3u
       if (string.Compare(pathExtension, ".m3u", true) == 0) {
-        bool formatE = false;
+        bool relativeFlag = false;
         Uri baseUri = new Uri(filePath);
         // Lists are read and written as Shift_JIS, so names outside that code page do not survive
         // a round trip.
@@ -705,13 +705,13 @@ namespace Flavie {
             // A line that differs from its resolved local path counts as relative. One such line
             // is enough to mark the list as relative (filter 1); only when all lines are absolute
             // does it become filter 2.
-            if (item != content) formatE = true;
+            if (item != content) relativeFlag = true;
           }
         }
         // The filter value maps to the SaveFileDialog index and to formatEx: 1 is relative M3U, 2
         // is absolute M3U, 3 is ASX.
         if (newFlag)
-          form1.playListFilter = 1 + (formatE ? 0 : 1);
+          form1.playListFilter = 1 + (relativeFlag ? 0 : 1);
       }
       // ASX
       else {
@@ -1145,13 +1145,13 @@ namespace Flavie {
         // This rebuilds dragCollection from the current selection; the removal loop below reads it
         // and not SelectedIndices.
         selectItemCheck();
-        int keta = 0;
+        int removedCount = 0;
         listBox1.BeginUpdate();
         foreach (int index in dragCollection) {
           // dragCollection holds ascending indices taken before any removal, and each RemoveAt
-          // shifts later items up by one, so the offset keta subtracts the number already removed.
-          // Example: removing 1, 3 and 4 removes at 1, then 2, then 2.
-          listBox1.Items.RemoveAt(index - keta++);
+          // shifts later items up by one, so the offset removedCount subtracts the number already
+          // removed. Example: removing 1, 3 and 4 removes at 1, then 2, then 2.
+          listBox1.Items.RemoveAt(index - removedCount++);
         }
 
         if (listBox1.Items.Count > 0) {
@@ -1281,14 +1281,14 @@ namespace Flavie {
           else {
             // 複数選択状態でのクリックは解除を解除
             if (dragCollection.Count > 1) {
-              bool flag = false;
+              bool selectedFlag = false;
               foreach (int i in dragCollection) {
                 if (i == index) {
-                  flag = true;
+                  selectedFlag = true;
                   break;
                 }
               }
-              if (flag) {
+              if (selectedFlag) {
                 listBox1.BeginUpdate();
                 foreach (int i in dragCollection) {
                   listBox1.SetSelected(i, true);
@@ -1365,14 +1365,14 @@ namespace Flavie {
 
           // ドラッグ用にリストを複写して削除
           dragCollectionObject.Clear();
-          int keta = 0;
+          int removedCount = 0;
           listBox1.BeginUpdate();
           foreach (int index in dragCollection) {
             // The same shift as in deleteItem applies here: each earlier removal moves later items
-            // up one, so index - keta addresses the item still to be taken.
-            dragCollectionObject.Add(listBox1.Items[index - keta]);
-            listBox1.Items.RemoveAt(index - keta);
-            keta++;
+            // up one, so index - removedCount addresses the item still to be taken.
+            dragCollectionObject.Add(listBox1.Items[index - removedCount]);
+            listBox1.Items.RemoveAt(index - removedCount);
+            removedCount++;
           }
 
           // 残りの項目を解除
