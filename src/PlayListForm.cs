@@ -728,7 +728,7 @@ namespace Flavie {
 
               // 要素の場合
               case XmlNodeType.Element:
-                itemName = reader.Name.ToString();
+                itemName = reader.Name;
 
                 // Element and attribute names (title, href) are matched case-insensitively.
                 if (string.Compare(itemName, "entry", true) == 0) {
@@ -756,7 +756,7 @@ namespace Flavie {
               // 終端要素の場合
               case XmlNodeType.EndElement:
 
-                if (string.Compare(reader.Name.ToString(), "entry", true) == 0) {
+                if (string.Compare(reader.Name, "entry", true) == 0) {
                   // An entry without a ref href is dropped. An entry without a title gets its file
                   // name.
                   if (itemFlag && itemFilePath != string.Empty) {
@@ -771,7 +771,7 @@ namespace Flavie {
               // テキストノードの場合
               case XmlNodeType.Text:
                 // 要素値
-                string val = reader.Value.ToString().Trim();
+                string val = reader.Value.Trim();
                 switch (itemName.ToLower()) {
                   case "title":
                     if (itemFlag)
