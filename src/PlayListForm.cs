@@ -114,7 +114,7 @@ namespace Flavie {
       this.PlayButton = new System.Windows.Forms.Button();
       this.deleteButton = new System.Windows.Forms.Button();
       this.contextMenuStrip1 = new System.Windows.Forms.ContextMenuStrip(this.components);
-      ToolStripMenuItemPlayList = new System.Windows.Forms.ToolStripMenuItem();
+      this.ToolStripMenuItemPlayList = new System.Windows.Forms.ToolStripMenuItem();
       this.ToolStripMenuItemNew = new System.Windows.Forms.ToolStripMenuItem();
       this.ToolStripMenuItemOpen = new System.Windows.Forms.ToolStripMenuItem();
       this.toolStripSeparator5 = new System.Windows.Forms.ToolStripSeparator();
@@ -220,7 +220,7 @@ namespace Flavie {
       // contextMenuStrip1
       // 
       this.contextMenuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            ToolStripMenuItemPlayList,
+            this.ToolStripMenuItemPlayList,
             this.toolStripSeparator1,
             this.ToolStripMenuItemPlay,
             this.ToolStripMenuItemDelete,
@@ -246,9 +246,9 @@ namespace Flavie {
             this.toolStripSeparator5,
             this.ToolStripMenuItemSave,
             this.ToolStripMenuItemSaveNew});
-      ToolStripMenuItemPlayList.Name = "ToolStripMenuItemPlayList";
-      ToolStripMenuItemPlayList.Size = new System.Drawing.Size(181, 22);
-      ToolStripMenuItemPlayList.Text = "リストファイル(&L)";
+      this.ToolStripMenuItemPlayList.Name = "ToolStripMenuItemPlayList";
+      this.ToolStripMenuItemPlayList.Size = new System.Drawing.Size(181, 22);
+      this.ToolStripMenuItemPlayList.Text = "リストファイル(&L)";
       // 
       // ToolStripMenuItemNew
       // 
