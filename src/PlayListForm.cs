@@ -6,6 +6,7 @@ namespace Flavie {
   using System.IO;
   using System.Xml;
   using System.Collections;
+  using System.Reflection;
   using System.Runtime.InteropServices;
 
   /// <summary>
@@ -1381,6 +1382,11 @@ namespace Flavie {
             listBox1.SetSelected(i, false);
           }
           listBox1.EndUpdate();
+
+          // Mono の ListBox はドラッグ中の移動でも押下した行からの範囲選択を続け、その行がもう無いと
+          // 例外になるため、DoDragDrop の終わりと同じく押下状態を先に解除する
+          FieldInfo buttonPressed = typeof(ListBox).GetField("button_pressed", BindingFlags.NonPublic | BindingFlags.Instance);
+          if (buttonPressed != null) buttonPressed.SetValue(listBox1, false);
 
           // ドラッグ開始
           // （Mono はドロップを DoDragDrop から戻った後に届けることがあるため、届くまで最大1秒待つ）

@@ -172,20 +172,23 @@ public class PlayerTests : IDisposable {
     start(file("a.flv"), file("b.flv"), file("c.flv"));
     list.Activate();
     pump();
-    drag(56);
+    drag(0, 56);
     Assert.Equal(new[] { "b.flv", "c.flv", "a.flv" }, titles());
     Assert.Equal("a.flv", playing());
     // Dropped outside the list, on the buttons below it, the rows stay where they were.
-    drag(list.listBox1.Height + 15);
+    drag(0, list.listBox1.Height + 15);
     Assert.Equal(new[] { "b.flv", "c.flv", "a.flv" }, titles());
+    // The last row, which no longer stands in the list while it is dragged, moves to the top.
+    drag(2, -40);
+    Assert.Equal(new[] { "a.flv", "b.flv", "c.flv" }, titles());
   }
 
-  /// <summary>Drags the first row down by the given pixels with the real mouse.</summary>
-  void drag(int down) {
-    Point from = list.listBox1.PointToScreen(new Point(50, 10));
-    StringBuilder moves = new StringBuilder("mousemove " + from.X + " " + from.Y + " sleep 0.3 mousedown 1 sleep 0.3 mousemove " + from.X + " " + (from.Y + 2) + " sleep 0.5");
-    for (int y = 12; y <= down; y += Math.Max(4, down / 14)) moves.Append(" mousemove " + from.X + " " + (from.Y + y) + " sleep 0.1");
-    moves.Append(" mousemove " + from.X + " " + (from.Y + down) + " sleep 0.3 mouseup 1");
+  /// <summary>Drags a row up or down by the given pixels with the real mouse.</summary>
+  void drag(int row, int by) {
+    Point from = list.listBox1.PointToScreen(new Point(50, 10 + row * list.listBox1.ItemHeight));
+    StringBuilder moves = new StringBuilder("mousemove " + from.X + " " + from.Y + " sleep 0.3 mousedown 1 sleep 0.3 mousemove " + from.X + " " + (from.Y + Math.Sign(by) * 2) + " sleep 0.5");
+    for (int step = 1; step <= 14; step++) moves.Append(" mousemove " + from.X + " " + (from.Y + by * step / 14) + " sleep 0.1");
+    moves.Append(" sleep 0.3 mouseup 1");
     Process xdotool = Process.Start("xdotool", moves.ToString());
     while (!xdotool.HasExited) pump();
     pump();
