@@ -861,7 +861,7 @@ namespace Flavie {
       if (form1.playListFilePath == string.Empty)
         dialog.FileName = "名称未設定." + formatEx[form1.playListFilter - 1];
       else
-      dialog.FileName = form1.playListFilePath;
+        dialog.FileName = form1.playListFilePath;
       dialog.Filter = "相対パス M3Uファイル (*.m3u)|*.m3u" +
                       "|絶対パス M3Uファイル (*.m3u)|*.m3u" +
                       "|ASXファイル (*.asx)|*.asx";
